@@ -69,12 +69,12 @@ namespace vjoin {
 
             // Check write permission by creating and deleting a temporary directory
             try {
-                Directory.CreateDirectory(outputDir + "\\vjointestdir");
+                Directory.CreateDirectory(Path.Combine(outputDir, "vjointestdir"));
             } catch {
                 Exit("Destination is not writable", 4);
             }
 
-            Directory.Delete(outputDir + "\\vjointestdir");
+            Directory.Delete(Path.Combine(outputDir, "vjointestdir"));
         }
 
         /// <summary>

@@ -81,8 +81,7 @@ namespace vjoin {
         ///     Creates a joined file from the input files.
         /// </summary>
         private void Join() {
-            byte[] buffer;
-            buffer = new byte[4194304];
+            byte[] buffer = new byte[4194304];
 
             int read = 0;
 
@@ -96,7 +95,7 @@ namespace vjoin {
             foreach (string Filename in FileList) {
                 var reader = new BinaryReader(File.OpenRead(Filename));
 
-                while ((read = reader.Read(buffer, 0, 4194304)) > 0) {
+                while ((read = reader.Read(buffer, 0, buffer.Length)) > 0) {
                     writer.Write(buffer, 0, read);
                     bytesRead += read;
 

@@ -88,7 +88,7 @@ namespace vjoin {
             int lastPercent = 0;
             long bytesRead = 0;
 
-            decimal totalBytesRead = 0;
+            decimal progress = 0;
 
             BinaryWriter writer = new BinaryWriter(File.Create(Arguments[1]));
 
@@ -99,10 +99,10 @@ namespace vjoin {
                     writer.Write(buffer, 0, read);
                     bytesRead += read;
 
-                    if (totalBytesRead < Math.Round(Convert.ToDecimal(bytesRead) / Convert.ToDecimal(TotalSize), 2)) {
-                        totalBytesRead = Math
+                    if (progress < Math.Round(Convert.ToDecimal(bytesRead) / Convert.ToDecimal(TotalSize), 2)) {
+                        progress = Math
                             .Round(Convert.ToDecimal(bytesRead) / Convert.ToDecimal(TotalSize), 2);
-                        lastPercent = (int)(totalBytesRead * 100);
+                        lastPercent = (int)(progress * 100);
 
                         Console.WriteLine("Progress: " + lastPercent + "%");
                     }

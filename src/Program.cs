@@ -1,7 +1,7 @@
 namespace vjoin {
     class Program {
         static void Main(string[] args) {
-            var vjoin = new Vjoin(args);
+            new Vjoin(args);
         }
     }
 }
